@@ -456,23 +456,23 @@ actionfinal = "g";
 }
 if (note == "Note8")
 {
-actionfinal = "c#";
+actionfinal = "csharp";
 }
 if (note == "Note9")
 {
-actionfinal = "d#";
+actionfinal = "dsharp";
 }
 if (note == "Note10")
 {
-actionfinal = "f#";
+actionfinal = "fsharp";
 }
 if (note == "Note11")
 {
-actionfinal = "g#";
+actionfinal = "gsharp";
 }
 if (note == "Note12")
 {
-actionfinal = "a#";
+actionfinal = "asharp";
 }
  
  if (currentaction != actionfinal)
