@@ -687,7 +687,7 @@ namespace UnityEngine
 	{
 		public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Data"); } }
 
-		/// The level is built at the end of the frame.
+		/// The level is built once this frame is over, before the next one.
 		public static void LoadLevel(string name)
 		{
 			Engine.pendingLevel = name;

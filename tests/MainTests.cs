@@ -239,7 +239,7 @@ public class MainTests : GameTest
 	}
 
 	[Fact]
-	public void SubmitUploadsTheScoreToTheLeaderboard()
+	public async Task SubmitUploadsTheScoreToTheLeaderboard()
 	{
 		TcpListener leaderboard = new TcpListener(IPAddress.Loopback, 0);
 		leaderboard.Start();
@@ -260,9 +260,9 @@ public class MainTests : GameTest
 
 		Start(Hg, "Menu", Press("Q", 0, 0), "6.5 type Ann & Bo", "6.6 click 250 355", "6.7 show");
 
-		Assert.True(received.Wait(10000));
+		string request = await received.WaitAsync(TimeSpan.FromSeconds(10));
 		leaderboard.Stop();
-		Uri url = new Uri(received.Result.Split(' ')[1]);
+		Uri url = new Uri(request.Split(' ')[1]);
 		Assert.Equal("http://scores.example/AddScore.aspx", url.GetLeftPart(UriPartial.Path));
 		var query = HttpUtility.ParseQueryString(url.Query);
 		Assert.Equal(new string[] { "Ann & Bo", "2519", "1", "6", "Hourglass" }, new string[] { query["playername"], query["points"], query["maxcombo"], query["missed"], query["levelname"] });

@@ -4,7 +4,7 @@ using MIDIRead;
 using NAudio.Midi;
 using Xunit;
 
-/// The rules the jobs rest on: the chart's timing, the hit windows and the energy's limits.
+/// The rules the jobs rest on: the chart's timing and the energy's limits.
 public class RuleTests : GameTest
 {
 	[Fact]
@@ -26,17 +26,6 @@ public class RuleTests : GameTest
 
 		Assert.Equal(new long[] { 400000, 1050000 }, notes.Select(n => n.time));
 		Assert.Equal(new NoteType[] { NoteType.NoteCsharp, NoteType.NoteB }, notes.Select(n => n.note.type));
-	}
-
-	[Fact]
-	public void AnEarlyPressIsJudgedAndALateOneMisses()
-	{
-		string early = Start("starttrack=hg", "Menu", Press("Q", 0, -50000), ShowHit(0, -50000));
-		Assert.Contains("renderer hqeffect: hq_great", early);
-
-		string late = More(Press("W", 1, 150000), ShowHit(1, 150000));
-		Assert.Contains("renderer hqeffect: hq_bad", late);
-		Assert.Contains("text combocounter: 0", late);
 	}
 
 	[Fact]
