@@ -11,7 +11,6 @@ namespace Sanford.Multimedia.Midi
 {
 	public class ChannelMessage
 	{
-		public int Command;
 		public int Data1;
 		public int Data2;
 	}
@@ -83,7 +82,7 @@ namespace Sanford.Multimedia.Midi
 						{
 							count = 0;
 							data[1] = length == 1 ? 0 : data[1];
-							ChannelMessage message = new ChannelMessage { Command = command, Data1 = data[0], Data2 = data[1] };
+							ChannelMessage message = new ChannelMessage { Data1 = data[0], Data2 = data[1] };
 							if (ChannelMessageReceived != null)
 							{
 								ChannelMessageReceived(this, new ChannelMessageEventArgs { Message = message });

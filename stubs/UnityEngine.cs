@@ -408,11 +408,6 @@ namespace UnityEngine
 		{
 			return new Vector3(a.x * f, a.y * f, a.z * f);
 		}
-
-		public override string ToString()
-		{
-			return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", x, y, z);
-		}
 	}
 
 	public struct Quaternion
