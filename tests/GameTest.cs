@@ -15,6 +15,7 @@ using Xunit;
 public class GameTest : IDisposable
 {
 	static string root = FindRoot();
+	static MIDIObject chart = new MIDIObject(Path.Combine(root, "Tracks", "chart.mid"));
 	string home = Directory.GetCurrentDirectory();
 	protected string dir = Directory.CreateTempSubdirectory().FullName;
 
@@ -77,7 +78,7 @@ public class GameTest : IDisposable
 	/// Song time of note i of the placeholder chart, as the game reads it.
 	protected static long Note(int i, int track = 1)
 	{
-		return new MIDIObject(Path.Combine(root, "Tracks", "chart.mid")).tracks[track].notes[i].time;
+		return chart.tracks[track].notes[i].time;
 	}
 
 	/// The time of the frame whose input Main judges at songTime, for a song started in frame 1
