@@ -127,8 +127,8 @@ public class LayerController : MonoBehaviour {
 				{
 					clone = Spawn(sprite);
 					CorrectSpawnPosition(clone, spawnLocation0 - 5*screenWidth);
-					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth = GetWidth(sprite);
+					sprite = GetRandomSprite(sprite.transform.position.z);
 					spawnLocation0 += spriteWidth - 1;
 				}
 				break;
@@ -140,8 +140,8 @@ public class LayerController : MonoBehaviour {
 					spriteWidth += interval;
 					clone = Spawn(sprite);
 					CorrectSpawnPosition(clone, spawnLocation1 - 5*screenWidth);
-					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth = GetWidth(sprite);
+					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth += interval;
 					spawnLocation1 += spriteWidth;
 				}
@@ -154,8 +154,8 @@ public class LayerController : MonoBehaviour {
 					spriteWidth += interval;
 					clone = Spawn(sprite);
 					CorrectSpawnPosition(clone, spawnLocation2 - 5*screenWidth);
-					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth = GetWidth(sprite);
+					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth += interval;
 					spawnLocation2 += spriteWidth;
 				}
@@ -168,8 +168,8 @@ public class LayerController : MonoBehaviour {
 					spriteWidth += interval;
 					clone = Spawn(sprite);
 					CorrectSpawnPosition(clone, spawnLocation3 - 5*screenWidth);
-					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth = GetWidth(sprite);
+					sprite = GetRandomSprite(sprite.transform.position.z);
 					spriteWidth += interval;
 					spawnLocation3 += spriteWidth;
 				}

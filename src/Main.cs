@@ -212,6 +212,7 @@ while (!reader.EndOfStream)
 {
 LoadSetting(reader.ReadLine());
 }
+reader.Close();
 }
 catch (Exception)
 {
@@ -373,7 +374,7 @@ loader.PlayTrack(trackinfo);
 /// <param name="e"></param>
 private void ReceiveChannelMessage(object sender, ChannelMessageEventArgs e)
 {
-if (e.Message.Data2 == 0)
+if (e.Message.Command != ChannelCommand.NoteOn || e.Message.Data2 == 0)
 {
 return;
 }
@@ -712,11 +713,12 @@ if (Input.GetKeyDown(KeyCode.Alpha2))
 {
 hitnote = "csharp";
 }
-if (this.playedNote != string.Empty)
+// Takes the MIDI thread's note and clears it in one step, so a note written in between is not lost
+string midiNote = Interlocked.Exchange(ref this.playedNote, string.Empty);
+if (midiNote != string.Empty)
 {
-hitnote = this.playedNote;
+hitnote = midiNote;
 }
-this.playedNote = string.Empty;
 if (hitnote != string.Empty)
 {
 if (currentaction != hitnote)
@@ -1113,7 +1115,7 @@ if (currentpower < 0)
 currentpower = 0;
 }
 string tempstr = "Energy: ";
-for (int i = 1; i < POWER_DEFAULT; i++)
+for (int i = 0; i < POWER_DEFAULT; i++)
 {
 if (currentpower > i * 2 - 1) {
 tempstr += "I"; } else { tempstr += ":"; }

@@ -31,6 +31,7 @@ public class NewBehaviourScript : MonoBehaviour {
             {
                 LoadSetting(reader.ReadLine());
             }
+            reader.Close();
         }
         catch (Exception e) { Debug.Log("No config file found."); }
         pictureStyle = new GUIStyle();

@@ -1,7 +1,7 @@
 /*
  * Turns touches into piano key presses: a touch that is not ending casts a ray from the camera,
- * and a hit on a key tagged White or Black pushes that key in and asks Main to play the note named
- * after it. When a touch ends, every pushed key is moved back and the list is emptied.
+ * and a hit on a key tagged White or Black that is not pushed in yet pushes it in and asks Main to
+ * play the note named after it. When a touch ends, every pushed key is moved back and the list is emptied.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -38,7 +38,7 @@ public class Play : MonoBehaviour {
 						Ray ray = Camera.main.ScreenPointToRay (touch.position); //punt naar ray voor physics check
 						RaycastHit hit;
 						if (Physics.Raycast (ray, out hit)) { //werk vd physics
-								if (hit.collider.tag == "White" || hit.collider.tag == "Black") { //1 vd keys aangeraakt
+								if ((hit.collider.tag == "White" || hit.collider.tag == "Black") && !keys.Contains(hit.collider.transform)) { //1 vd keys aangeraakt, nog niet ingedrukt
 
 										obj = hit.collider.transform;
 										// Each recorded key is undone by exactly one -20 move when

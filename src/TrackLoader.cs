@@ -30,41 +30,50 @@ public class TrackLoader : MonoBehaviour {
 			} else if(Input.GetKeyDown(KeyCode.Alpha1)) {
 				// The count check keeps the index inside the list; with three tracks loaded plus
 				// Reload, Count is 4, so only keys 1 to 3 can play.
-				if(tracks.Count>1)
+				if(tracks.Count>1) {
 					PlayTrack(tracks[1]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha2)) {
-				if(tracks.Count>2)
+				if(tracks.Count>2) {
 					PlayTrack(tracks[2]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha3)) {
-				if(tracks.Count>3)
+				if(tracks.Count>3) {
 					PlayTrack(tracks[3]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha4)) {
-				if(tracks.Count>4)
+				if(tracks.Count>4) {
 					PlayTrack(tracks[4]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha5)) {
-				if(tracks.Count>5)
+				if(tracks.Count>5) {
 					PlayTrack(tracks[5]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha6)) {
-				if(tracks.Count>6)
+				if(tracks.Count>6) {
 					PlayTrack(tracks[6]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha7)) {
-				if(tracks.Count>7)
+				if(tracks.Count>7) {
 					PlayTrack(tracks[7]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha8)) {
-				if(tracks.Count>8)
+				if(tracks.Count>8) {
 					PlayTrack(tracks[8]);
 					HideTrackList();
+				}
 			} else if(Input.GetKeyDown(KeyCode.Alpha9)) {
-				if(tracks.Count>9)
+				if(tracks.Count>9) {
 					PlayTrack(tracks[9]);
 					HideTrackList();
+				}
 			}
 
 		}		
@@ -98,6 +107,7 @@ public class TrackLoader : MonoBehaviour {
 				string[] filenames = files[i].Split(new string[]{"\\"}, System.StringSplitOptions.RemoveEmptyEntries);
 				track.filename = filenames[filenames.Length-1];
 				
+				try {
 				while(!sr.EndOfStream)
 				{
 					string line = sr.ReadLine();
@@ -152,7 +162,9 @@ public class TrackLoader : MonoBehaviour {
 					}
 				}
 				
-				sr.Close();
+				} finally {
+					sr.Close();
+				}
 				
 				tracks.Add(track);
 			}

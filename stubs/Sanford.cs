@@ -9,8 +9,14 @@ using System.Threading;
 
 namespace Sanford.Multimedia.Midi
 {
+	public enum ChannelCommand
+	{
+		NoteOn = 0x90
+	}
+
 	public class ChannelMessage
 	{
+		public ChannelCommand Command;
 		public int Data1;
 		public int Data2;
 	}
@@ -82,7 +88,7 @@ namespace Sanford.Multimedia.Midi
 						{
 							count = 0;
 							data[1] = length == 1 ? 0 : data[1];
-							ChannelMessage message = new ChannelMessage { Data1 = data[0], Data2 = data[1] };
+							ChannelMessage message = new ChannelMessage { Command = (ChannelCommand)command, Data1 = data[0], Data2 = data[1] };
 							if (ChannelMessageReceived != null)
 							{
 								ChannelMessageReceived(this, new ChannelMessageEventArgs { Message = message });

@@ -101,7 +101,7 @@ public class GameTest : IDisposable
 
 	protected static string Energy(int power)
 	{
-		return "text energyBar: Energy: " + new string('I', power / 2) + new string(':', 49 - power / 2);
+		return "text energyBar: Energy: " + new string('I', power / 2 + 1) + new string(':', 49 - power / 2);
 	}
 
 	protected static int Count(string output, string name)

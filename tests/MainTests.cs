@@ -155,6 +155,7 @@ public class MainTests : GameTest
 		Assert.Contains("renderer hqeffect: hq_perfect", black);
 		Assert.Contains("text combocounter: 2", black);
 		Assert.Equal(19, sharp.position.z);
+		Assert.Equal(20, c.position.z);
 
 		More(At(Note(7) + 100000) + " release");
 		Assert.Equal(0, c.position.z);

@@ -72,6 +72,8 @@ public class MenuTests : GameTest
 		loader.ShowTrackList();
 		More("0.2 key Alpha0");
 		Assert.Equal(7, loader.tracks.Count);
+		More("0.25 key Alpha9");
+		Assert.True(loader.tracklist.enabled);
 
 		string output = More("0.3 key Alpha2", "0.4 show");
 		Assert.Equal(loader.tracks[2].name, Find<Main>().songName);

@@ -90,12 +90,13 @@ public static class Host
 					Engine.keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[2]));
 					break;
 				case "touch":
-				case "release":
 					Touch touch = new Touch();
-					touch.phase = words[1] == "touch" ? TouchPhase.Began : TouchPhase.Ended;
 					// Given from the top left, as GUI pixels; a touch counts from the bottom left
-					touch.position = xy == null ? new Vector2() : new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), Screen.height - float.Parse(xy[1], CultureInfo.InvariantCulture));
+					touch.position = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), Screen.height - float.Parse(xy[1], CultureInfo.InvariantCulture));
 					Engine.touches.Add(touch);
+					break;
+				case "release":
+					SetTouches(TouchPhase.Ended);
 					break;
 				case "type":
 					Engine.typed = words.Length > 2 ? words[2] : string.Empty;
@@ -120,9 +121,21 @@ public static class Host
 		}
 		show = false;
 		Engine.keys.Clear();
-		Engine.touches.Clear();
+		// A touch is held, Stationary, until its release ends it
+		Engine.touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+		SetTouches(TouchPhase.Stationary);
 		Engine.click = null;
 		Engine.typed = null;
+	}
+
+	static void SetTouches(TouchPhase phase)
+	{
+		for (int i = 0; i < Engine.touches.Count; i++)
+		{
+			Touch touch = Engine.touches[i];
+			touch.phase = phase;
+			Engine.touches[i] = touch;
+		}
 	}
 
 	/// Prints what is on the screen in this frame.
