@@ -41,7 +41,7 @@ public class HpBarManager : MonoBehaviour {
 		//Draw the correct amount of health points and clear the others
 		currentHp = main.currentpower;
 		
-		float percentage = (float)currentHp / (float)maxHP;
+		float percentage = (float)currentHp / maxHP;
 		
 		int amountOfPoints = (int)(sprites.Count * 5 * percentage);
 		

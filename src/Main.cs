@@ -94,12 +94,12 @@ public Scrollobject(long time, MIDIRead.NoteType note, int number)
 private long display_offset = 10000000; //10 seconds
 private float push_offset = 1.9f;
 private long action_time = 180000;
-private long response_start = (long)-130000;
-private long great_start = (long)-75000;
-private long perfect_start = (long)-30000;
-private long perfect_end = (long)30000;
-private long great_end = (long)75000;
-private long response_end = (long)130000;
+private long response_start = -130000;
+private long great_start = -75000;
+private long perfect_start = -30000;
+private long perfect_end = 30000;
+private long great_end = 75000;
+private long response_end = 130000;
 
 // The following definitions reference the countdown and the scrolling speed
 private long currenttime = -40000000; //-40 seconds
@@ -350,8 +350,7 @@ flyingbees = new List<GameObject>();
 respondobjects = new List<Scrollobject>();
 
 // We search for a matching track in the list loaded with TrackLoader and let the loader play it.
-Trackinfo trackinfo;
-trackinfo = new Trackinfo();
+Trackinfo trackinfo = new Trackinfo();
 for (int i = 0; i < loader.tracks.Count; i++)
 {
 if (loader.tracks[i].id == Static.songName)
@@ -360,8 +359,8 @@ trackinfo = loader.tracks[i];
 }
 }
 
-LayerController sw = ((LayerController)Camera.mainCamera.GetComponent<LayerController>());
-sw.StartStopScolling(true);
+LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
+layerController.StartStopScolling(true);
 
 loader.PlayTrack(trackinfo);
 }
@@ -496,7 +495,7 @@ List<Scrollobject> removables = new List<Scrollobject>();
 
 if (respondobjects.Count > 0)
 {
-Scrollobject o = (Scrollobject)respondobjects[0];
+Scrollobject o = respondobjects[0];
 if (currenttime > o.time + response_start)
 {
 if (currenttime < o.time + response_end)
@@ -648,7 +647,7 @@ removables.Add(o);
 // Objects that were 'too late' are removed here
 for (int i = 0; i < removables.Count; i++)
 {
-respondobjects.Remove((Scrollobject)removables[i]);
+respondobjects.Remove(removables[i]);
 }
 
 // Reset the player to his default state after some time
@@ -855,11 +854,11 @@ break;
 // Objects and clouds are separated
 if (resourceObject != null && invisiblemode == false && cloudsonly == false)
 {
-objects.Add((GameObject)Instantiate(resourceObject, new Vector3(-10 + (((float)(plannedobjects[currentobject].time - currenttime) / 1000000f) * movementpersecond) + push_offset, OBJECT_HEIGHT, 4.49f), rotation));
+objects.Add((GameObject)Instantiate(resourceObject, new Vector3(-10 + (((plannedobjects[currentobject].time - currenttime) / 1000000f) * movementpersecond) + push_offset, OBJECT_HEIGHT, 4.49f), rotation));
 }
 if (cloudResourceObject != null && invisiblemode == false)
 {
-clouds.Add((GameObject)Instantiate(cloudResourceObject, new Vector3(-10 + (((float)(plannedobjects[currentobject].time - currenttime) / 1000000f) * movementpersecond) + push_offset, NOTE_HEIGHT_C + (NOTE_HEIGHT_DIFFERENCE * cloudposition), 4.48f), rotation));
+clouds.Add((GameObject)Instantiate(cloudResourceObject, new Vector3(-10 + (((plannedobjects[currentobject].time - currenttime) / 1000000f) * movementpersecond) + push_offset, NOTE_HEIGHT_C + (NOTE_HEIGHT_DIFFERENCE * cloudposition), 4.48f), rotation));
 }
 // Add the object to the responselist
 respondobjects.Add(plannedobjects[currentobject]);
@@ -912,7 +911,7 @@ musicplayer.volume = 1;
 musicplayer.Play();
 screwplayer.volume = 0;
 screwplayer.Play();
-currenttime = (long) -GetLatency();	
+currenttime = -GetLatency();	
 combo = 0;		
 longestcombo = 0;	
 score = 0;	
@@ -1136,8 +1135,8 @@ LoseGame();
 /// </summary>
 public void LoseGame()
 {
-LayerController sw = ((LayerController)Camera.mainCamera.GetComponent<LayerController>());
-sw.StartStopScolling(false);
+LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
+layerController.StartStopScolling(false);
 musicplayer.Stop();
 screwplayer.Stop();
 debugtext.text = "GAME OVER";
@@ -1209,14 +1208,14 @@ good++;
 }
 }
 // Calculate percentages for all hit qualities
-float missedpercentage = (float)Math.Round((float)missed / (float)notesHit.Length * 100);
-float goodpercentage = (float)Math.Round((float)good / (float)notesHit.Length * 100);
-float greatpercentage = (float)Math.Round((float)great / (float)notesHit.Length * 100);
-float perfectpercentage = (float)Math.Round((float)perfect / (float)notesHit.Length * 100);
-float longestcombopercentage = (float)Math.Round((float)longestcombo / (float)notesHit.Length * 100);
+float missedpercentage = (float)Math.Round((float)missed / notesHit.Length * 100);
+float goodpercentage = (float)Math.Round((float)good / notesHit.Length * 100);
+float greatpercentage = (float)Math.Round((float)great / notesHit.Length * 100);
+float perfectpercentage = (float)Math.Round((float)perfect / notesHit.Length * 100);
+float longestcombopercentage = (float)Math.Round((float)longestcombo / notesHit.Length * 100);
 
-LayerController sw = ((LayerController)Camera.mainCamera.GetComponent<LayerController>());
-sw.StartStopScolling(false);
+LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
+layerController.StartStopScolling(false);
 
 GUI.Box(new Rect(ConvertX(20f), ConvertY(15f), ConvertX(70f), ConvertY(50f)), statScreen, pictureStyle);
 

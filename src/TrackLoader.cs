@@ -86,10 +86,9 @@ public class TrackLoader : MonoBehaviour {
 		Trackinfo reload = new Trackinfo();
 		reload.name="Reload";
 		tracks.Add(reload);
-		string[] files = null;
 		// The path is relative to the working directory, and Directory.GetFiles throws if the
 		// Tracks folder is absent.
-		files = System.IO.Directory.GetFiles("Tracks");
+		string[] files = System.IO.Directory.GetFiles("Tracks");
 		
 		for(int i=0;i<files.Length;i++)
 		{
