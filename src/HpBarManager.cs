@@ -18,7 +18,7 @@ public class HpBarManager : MonoBehaviour {
 	public List<tk2dSprite> sprites;
 	// Use this for initialization
 	void Start () {
-		maxHP = 100;
+		maxHP = Main.POWER_MAX;
 		main = Camera.mainCamera.GetComponent<Main> ();
 		screenWidth = Camera.mainCamera.GetScreenWidth ();
 		spriteWidth = GetWidth (sprites [0]);
@@ -49,14 +49,14 @@ public class HpBarManager : MonoBehaviour {
 		{
 			Vector3 oldpos = clones[i].transform.position;
 			toBeDeleted.Add(clones[i]);
-			int intervalCount = Mathf.FloorToInt(i / 10);
+			int intervalCount = Mathf.FloorToInt(i / colorInterval);
 			clones[i] = ((tk2dSprite)Instantiate (sprites[intervalCount * 2],oldpos,new Quaternion()));
 		}
 		for(int i = amountOfPoints; i < clones.Count; i++)
 		{
 			Vector3 oldpos = clones[i].transform.position;
 			toBeDeleted.Add(clones[i]);
-			int intervalCount = Mathf.FloorToInt(i / 10);
+			int intervalCount = Mathf.FloorToInt(i / colorInterval);
 			clones[i] = ((tk2dSprite)Instantiate (sprites[intervalCount * 2 + 1],oldpos,new Quaternion()));
 		}
 	}
@@ -66,7 +66,7 @@ public class HpBarManager : MonoBehaviour {
 		float spawnLocation = barStartPos;
 		for (int i = 0; i < 50; i++) {
 			float xPos = Camera.mainCamera.ScreenToWorldPoint(new Vector3(spawnLocation, 0, 0)).x;
-			int intervalCount = Mathf.FloorToInt(i / 10);
+			int intervalCount = Mathf.FloorToInt(i / colorInterval);
 			clones.Add((tk2dSprite)Instantiate(sprites[intervalCount * 2], new Vector3(xPos, sprites[0].transform.position.y, sprites[0].transform.position.z), new Quaternion()));
 			spawnLocation +=  spriteWidth;
 		}

@@ -59,16 +59,16 @@ public class LayerController : MonoBehaviour {
 				CorrectSpawnPosition(clone, pos.x - 1);
 				break;
 			case intervals.SHORT:
-				float interval3 = Random.Range(screenWidth * 0.1f, screenWidth * 0.3f);
-				CorrectSpawnPosition(clone, pos.x + interval3);
+				float shortInterval = Random.Range(screenWidth * 0.1f, screenWidth * 0.3f);
+				CorrectSpawnPosition(clone, pos.x + shortInterval);
 				break;
 			case intervals.MEDIUM:
-				float interval2 = Random.Range(screenWidth * 0.4f, screenWidth * 0.7f);
-				CorrectSpawnPosition(clone, pos.x + interval2);
+				float mediumInterval = Random.Range(screenWidth * 0.4f, screenWidth * 0.7f);
+				CorrectSpawnPosition(clone, pos.x + mediumInterval);
 				break;
 			case intervals.LONG:
-				float interval = Random.Range(screenWidth * 1f, screenWidth * 1.4f);
-				CorrectSpawnPosition(clone, pos.x + interval);
+				float longInterval = Random.Range(screenWidth * 1f, screenWidth * 1.4f);
+				CorrectSpawnPosition(clone, pos.x + longInterval);
 				break;
 			}
 		}

@@ -49,7 +49,7 @@ public class NewBehaviourScript : MonoBehaviour {
             string key = setting.Split(new string[] { "=" }, StringSplitOptions.None)[0];
             string value = setting.Split(new string[] { "=" }, StringSplitOptions.None)[1];
 
-            bool b = false;
+            bool isValueTrue = false;
 
             switch (value.ToLower())
             {
@@ -58,7 +58,7 @@ public class NewBehaviourScript : MonoBehaviour {
                 case "1":
                 case "t":
                 case "y":
-                    b = true;
+                    isValueTrue = true;
                     break;
             }
 
@@ -70,7 +70,7 @@ public class NewBehaviourScript : MonoBehaviour {
                     break;
             }
 
-            if (b) Debug.Log("Setting " + key + " was enabled.");
+            if (isValueTrue) Debug.Log("Setting " + key + " was enabled.");
         }
         catch (Exception e) { }
     }
