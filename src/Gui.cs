@@ -66,21 +66,21 @@ public class Gui : MonoBehaviour {
 			PlayTrack("hg");
 			this.enabled = false;
 			LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-			layerController.StartStopScolling(true);  
+			layerController.StartStopScrolling(true);  
 		}
 		pictureStyle.normal = s_tune;
 		if (GUI.Button (new Rect (ConvertX (42), ConvertY (55), ConvertX (20), ConvertY (7.5f)), string.Empty, pictureStyle)) {
             PlayTrack("tune");
 			this.enabled = false;
 			LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-			layerController.StartStopScolling(true);  
+			layerController.StartStopScrolling(true);  
 		}
 		pictureStyle.normal = s_happy;
 		if (GUI.Button (new Rect (ConvertX (42), ConvertY (65), ConvertX (20), ConvertY (7.5f)), string.Empty, pictureStyle)) {
             PlayTrack("hhft");
 			this.enabled = false;
 			LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-			layerController.StartStopScolling(true);  
+			layerController.StartStopScrolling(true);  
 		
 		}
 	}

@@ -216,7 +216,7 @@ public class LayerController : MonoBehaviour {
 		return spriteWidth.x;
 	}
 	
-	public void StartStopScolling(bool b)
+	public void StartStopScrolling(bool b)
 	{
 		this.gameStarted = b;
 	}

@@ -360,7 +360,7 @@ trackinfo = loader.tracks[i];
 }
 
 LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-layerController.StartStopScolling(true);
+layerController.StartStopScrolling(true);
 
 loader.PlayTrack(trackinfo);
 }
@@ -1136,7 +1136,7 @@ LoseGame();
 public void LoseGame()
 {
 LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-layerController.StartStopScolling(false);
+layerController.StartStopScrolling(false);
 musicplayer.Stop();
 screwplayer.Stop();
 debugtext.text = "GAME OVER";
@@ -1215,7 +1215,7 @@ float perfectpercentage = (float)Math.Round((float)perfect / notesHit.Length * 1
 float longestcombopercentage = (float)Math.Round((float)longestcombo / notesHit.Length * 100);
 
 LayerController layerController = Camera.mainCamera.GetComponent<LayerController>();
-layerController.StartStopScolling(false);
+layerController.StartStopScrolling(false);
 
 GUI.Box(new Rect(ConvertX(20f), ConvertY(15f), ConvertX(70f), ConvertY(50f)), statScreen, pictureStyle);
 
