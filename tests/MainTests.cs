@@ -14,7 +14,7 @@ using System.Web;
 using UnityEngine;
 using Xunit;
 
-/// Jobs 6 to 18: the Main scene, a song played through the host as a player plays it.
+/// The Main scene: a song played through the host as a player plays it.
 public class MainTests : GameTest
 {
 	const string Hg = "starttrack=hg\n";

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// Jobs 1 to 5: the Menu and the track list.
+/// The Menu and the track list.
 public class MenuTests : GameTest
 {
 	[Fact]

@@ -4,7 +4,7 @@ using MIDIRead;
 using NAudio.Midi;
 using Xunit;
 
-/// The rules the jobs rest on: the chart's timing and the energy's limits.
+/// The rules the game rests on: the chart's timing and the energy's limits.
 public class RuleTests : GameTest
 {
 	[Fact]
