@@ -103,6 +103,12 @@ namespace UnityEngine
 			frameCount++;
 		}
 
+		/// The scene's components of a type.
+		public static IEnumerable<T> Parts<T>()
+		{
+			return objects.SelectMany(o => o.components).OfType<T>();
+		}
+
 		internal static List<MonoBehaviour> Behaviours()
 		{
 			return objects.ToArray().SelectMany(o => o.components.ToArray()).OfType<MonoBehaviour>().ToList();
@@ -507,7 +513,7 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
-			foreach (BoxCollider box in Engine.objects.SelectMany(o => o.components).OfType<BoxCollider>())
+			foreach (BoxCollider box in Engine.Parts<BoxCollider>())
 			{
 				Vector3 min = box.transform.position + box.center - box.size * 0.5f;
 				Vector3 max = min + box.size;

@@ -117,6 +117,6 @@ public class GameTest : IDisposable
 
 	protected static T Find<T>()
 	{
-		return Engine.objects.SelectMany(o => o.components).OfType<T>().First();
+		return Engine.Parts<T>().First();
 	}
 }

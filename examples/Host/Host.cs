@@ -146,29 +146,24 @@ public static class Host
 		{
 			Console.WriteLine("gui " + drawn);
 		}
-		foreach (GUIText text in Parts<GUIText>().Where(t => t.enabled))
+		foreach (GUIText text in Engine.Parts<GUIText>().Where(t => t.enabled))
 		{
 			Console.WriteLine("text {0}: {1}", text.name, text.text.Replace("\n", " | "));
 		}
 		Console.WriteLine("objects: " + string.Join(", ", Engine.objects.GroupBy(o => o.name).Select(g => g.Key + " x" + g.Count())));
-		foreach (tk2dAnimatedSprite sprite in Parts<tk2dAnimatedSprite>())
+		foreach (tk2dAnimatedSprite sprite in Engine.Parts<tk2dAnimatedSprite>())
 		{
 			Console.WriteLine("sprite {0}: {1}", sprite.name, sprite.clip);
 		}
-		foreach (Renderer renderer in Parts<Renderer>().Where(r => r.material.textures.ContainsKey("_MainTex")))
+		foreach (Renderer renderer in Engine.Parts<Renderer>().Where(r => r.material.textures.ContainsKey("_MainTex")))
 		{
 			Texture texture = renderer.material.textures["_MainTex"];
 			Console.WriteLine("renderer {0}: {1}", renderer.name, texture == null ? "none" : texture.name);
 		}
-		foreach (AudioSource audio in Parts<AudioSource>().Where(a => a.isPlaying))
+		foreach (AudioSource audio in Engine.Parts<AudioSource>().Where(a => a.isPlaying))
 		{
 			Console.WriteLine("audio {0}: {1} volume {2}", audio.name, audio.clip.name, audio.volume);
 		}
-	}
-
-	static IEnumerable<T> Parts<T>()
-	{
-		return Engine.objects.SelectMany(o => o.components).OfType<T>();
 	}
 
 	static void MenuScene()

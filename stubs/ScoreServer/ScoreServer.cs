@@ -43,7 +43,7 @@ public static class ScoreServer
 				{
 					File.AppendAllText("scores.txt", score + "\n");
 				}
-				stream.Write(Encoding.ASCII.GetBytes(accepted ? "HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n" : "HTTP/1.1 403 Forbidden\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+				stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + (accepted ? "200 OK" : "403 Forbidden") + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
 			}
 		}
 	}
